@@ -132,17 +132,16 @@ namespace De.Lantavo.Client.Common
                 throw new InvalidOperationException(LantavoNewToolsPortable.ExceptionFormat(De.Lantavo.Common.LantavoCommonResource.SingletonNotInitialized, GetType().FullName));
             }
 
-            // TryAdd keeps the first callback when the id is already registered. The callback is
-            // registered before the page check, so a request for a missing page leaves its entry
-            // in the catalog until a finish, error or cancel removes it.
-            _previewCallbackCatalog.TryAdd(customId, previewCallback);
-
             var pageDetail = fileDetail.PageDetails.ElementAtOrDefault(pageIndex);
             if (pageDetail == null)
             {
                 LantavoTracer.TraceError("Requesting preview of page {0}, but no such page in file {1}",pageIndex, fileDetail.OriginalFileName);
                 return;
             }
+            // TryAdd keeps the first callback when the id is already registered. The callback is
+            // registered after the page check, so a request for a missing page leaves no entry
+            // in the catalog.
+            _previewCallbackCatalog.TryAdd(customId, previewCallback);
             // Only Mini, Small and Large have a size. Any other value yields null.
             var defaultSize = DefaultPixelSize(standardPreviewSize);
             LantavoResolution resolution;
@@ -191,16 +190,16 @@ namespace De.Lantavo.Client.Common
             // path is set.
             var filePath = string.IsNullOrWhiteSpace(fileDetail.DownloadFilePath) ? fileDetail.OriginalFileName : fileDetail.DownloadFilePath;
 
-            // The same registration rule applies as in CreatePreview. The entry stays until
-            // HandlePreviewDone or CancelPreviewCreation removes it.
-            _previewCallbackCatalog.TryAdd(customId, previewCallback);
-
             var pageDetail = fileDetail.PageDetails.ElementAtOrDefault(pageIndex);
             if (pageDetail == null)
             {
                 LantavoTracer.TraceError("Requesting preview of page {0}, but no such page in file {1}", pageIndex, filePath);
                 return;
             }
+            // The same registration rule applies as in CreatePreview. The entry stays until
+            // HandlePreviewDone or CancelPreviewCreation removes it.
+            _previewCallbackCatalog.TryAdd(customId, previewCallback);
+
             // The DPI is derived so that the page's millimetre size maps onto the requested target
             // pixel size. The check above rejects zero or negative targets before this point.
             var horizontalDpi = pageDetail.Size.Width.FromMillimeterToDpi(previewSizeWithScaling.TargetSize.Width);

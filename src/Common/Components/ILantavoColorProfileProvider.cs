@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common.Components
+{
+    public interface ILantavoColorProfileProvider
+    {
+        string GetColorProfilePath(string profileName, bool richPaper);
+    }
+}

@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common.Components
+{
+    public interface ILantavoProviders
+    {
+        ILantavoStampPresetProvider StampPresetProvider { get; }
+    }
+}

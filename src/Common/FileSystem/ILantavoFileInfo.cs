@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common.FileSystem
+{
+    public interface ILantavoFileInfo : ILantavoFileInfoBasic
+    {
+        bool Exists { get; }
+    }
+}

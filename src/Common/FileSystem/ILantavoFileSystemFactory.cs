@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common.FileSystem
+{
+    public interface ILantavoFileSystemFactory
+    {
+        ILantavoFileInfo CreateFileInfo(string path);
+    }
+}

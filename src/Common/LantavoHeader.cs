@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common
+{
+    public class LantavoHeader
+    {
+        public LantavoXmlFile XmlFile { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common
+{
+    public enum LantavoInteractionCategory
+    {
+        GraphicsEngineDownload
+    }
+}

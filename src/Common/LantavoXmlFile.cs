@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common
+{
+    public class LantavoXmlFile
+    {
+        public string Version { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace De.Lantavo.Common.Model
+{
+    public enum LantavoColorManagementColorSpace
+    {
+        Standard,
+        InoHDR
+    }
+}

@@ -1,0 +1,9 @@
+namespace De.Lantavo.Common.Model
+{
+    /// <summary>
+    /// Only passed on to the graphics engine.
+    /// </summary>
+    public class LantavoFileFormatSetting
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace De.Lantavo.Common.Model
+{
+    public class LantavoPdfPageDetail : LantavoPageDetail
+    {
+    }
+}

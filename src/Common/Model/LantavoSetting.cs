@@ -1,0 +1,7 @@
+namespace De.Lantavo.Common.Model
+{
+    public class LantavoSetting
+    {
+        public LantavoFileFormatSetting FileFormatSetting { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace De.Lantavo.GraphicsEngine
+{
+    public enum LantavoGffCommandType
+    {
+        SizeDetection,
+        PreviewCreation,
+        SingleFilePreviewCreation,
+        HistogramCalculation
+    }
+}
