@@ -169,7 +169,8 @@ namespace De.Lantavo.Tests
             Assert.True(Await(callback => Provider.CreateTilePreview(Guid.NewGuid(), detail, 0, tiles,
                 new LantavoPixelSizeWithScaling(new LantavoPixelSize(288, 144), 2), filter, callback)));
 
-            var command = executed.OfType<LantavoGffCommandParameterPreviewTiles>().Single();
+            LantavoGffCommandParameterPreviewTiles command = null;
+            WaitFor(() => (command = executed.OfType<LantavoGffCommandParameterPreviewTiles>().SingleOrDefault()) != null);
             Assert.Equal(new long[] { 144, 144 }, new[] { command.Width, command.Height });
             var area = command.AreaOfInterest;
             Assert.Equal(new[] { 25.4, 0, 25.4, 25.4 }, new[] { area.Left, area.Top, area.Width, area.Height }.Select(x => Math.Round(x, 6)));
