@@ -33,12 +33,13 @@ namespace De.Lantavo.Stubs
                 get { return _fileInfo.Name; }
             }
             public int MailboxId { get; }
+            private string _fingerprint;
             /// <summary>
-            /// The SHA-256 of the content, empty for a missing file.
+            /// The SHA-256 of the content, empty for a missing file; read once.
             /// </summary>
             public string Fingerprint
             {
-                get { return Exists ? Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(FullPath))) : string.Empty; }
+                get { return _fingerprint ?? (_fingerprint = Exists ? Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(FullPath))) : string.Empty); }
             }
             public long Size
             {
