@@ -136,11 +136,12 @@ namespace De.Lantavo.Client.Common
             if (pageDetail == null)
             {
                 LantavoTracer.TraceError("Requesting preview of page {0}, but no such page in file {1}",pageIndex, fileDetail.OriginalFileName);
+                previewCallback(false);
                 return;
             }
             // TryAdd keeps the first callback when the id is already registered. The callback is
-            // registered after the page check, so a request for a missing page leaves no entry
-            // in the catalog.
+            // registered after the page check, so a request for a missing page is answered false
+            // at once and leaves no entry in the catalog.
             _previewCallbackCatalog.TryAdd(customId, previewCallback);
             // Only Mini, Small and Large have a size. Any other value yields null.
             var defaultSize = DefaultPixelSize(standardPreviewSize);
@@ -194,6 +195,7 @@ namespace De.Lantavo.Client.Common
             if (pageDetail == null)
             {
                 LantavoTracer.TraceError("Requesting preview of page {0}, but no such page in file {1}", pageIndex, filePath);
+                previewCallback(false);
                 return;
             }
             // The same registration rule applies as in CreatePreview. The entry stays until

@@ -135,18 +135,19 @@ namespace De.Lantavo.Tests
         }
 
         [Fact]
-        public void MissingPageLeavesNoCallbackForTheNextRequest()
+        public void MissingPageAnswersFalseAndLeavesNoCallbackForTheNextRequest()
         {
             Start();
             var detail = Detect(WritePgm("page.pgm", 8, 8));
             var previewPath = Path.Combine(DataDirectory, "preview.pgm");
             var id = Guid.NewGuid();
-            var staleCalled = false;
+            var tiles = new[] { new LantavoGffPreviewTile(new LantavoPixelRectangle(0, 0, 8, 8)) };
 
-            Provider.CreatePreview(id, detail, 1, previewPath, LantavoStandardPreviewSize.Mini, success => staleCalled = true);
+            Assert.False(Await(callback => Provider.CreatePreview(id, detail, 1, previewPath, LantavoStandardPreviewSize.Mini, callback)));
+            Assert.False(Await(callback => Provider.CreateTilePreview(id, detail, 1, tiles,
+                new LantavoPixelSizeWithScaling(new LantavoPixelSize(8, 8), 1), new LantavoTilePreviewFilterContainer(), callback)));
 
             Assert.True(Await(callback => Provider.CreatePreview(id, detail, 0, previewPath, LantavoStandardPreviewSize.Mini, callback)));
-            Assert.False(staleCalled);
         }
 
         [Fact]
