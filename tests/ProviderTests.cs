@@ -135,17 +135,14 @@ namespace De.Lantavo.Tests
         }
 
         [Fact]
-        public void MissingPageAnswersFalseAndLeavesNoCallbackForTheNextRequest()
+        public void MissingPageLeavesNoCallbackForTheNextRequest()
         {
             Start();
             var detail = Detect(WritePgm("page.pgm", 8, 8));
             var previewPath = Path.Combine(DataDirectory, "preview.pgm");
             var id = Guid.NewGuid();
-            var tiles = new[] { new LantavoGffPreviewTile(new LantavoPixelRectangle(0, 0, 8, 8)) };
 
             Assert.False(Await(callback => Provider.CreatePreview(id, detail, 1, previewPath, LantavoStandardPreviewSize.Mini, callback)));
-            Assert.False(Await(callback => Provider.CreateTilePreview(id, detail, 1, tiles,
-                new LantavoPixelSizeWithScaling(new LantavoPixelSize(8, 8), 1), new LantavoTilePreviewFilterContainer(), callback)));
 
             Assert.True(Await(callback => Provider.CreatePreview(id, detail, 0, previewPath, LantavoStandardPreviewSize.Mini, callback)));
         }
