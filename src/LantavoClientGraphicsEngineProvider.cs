@@ -320,12 +320,12 @@ namespace De.Lantavo.Client.Common
                 // values between -1 and 1. -1 would be totally left alignment, 0 middle, and 1 right
                 // in case of one half area it is +1 if the preview is shown on the right half and -1 if the preview is shown on the left
                 // the same for top/botton alignment
-                var verticalRelative = Convert.ToDouble(2 * previewArea.Position.Left + previewArea.Size.Width - width) / Convert.ToDouble(width);
+                var horizontalRelative = Convert.ToDouble(2 * previewArea.Position.Left + previewArea.Size.Width - width) / Convert.ToDouble(width);
                 // Same measure on the vertical axis, built from Top and Height. For example, with
                 // height 800, Top 0 and Height 400, this is (0 + 400 - 800) / 800 = -0.5, which is
                 // the upper half.
-                var horizontalRelative = Convert.ToDouble(2 * previewArea.Position.Top + previewArea.Size.Height - height) / Convert.ToDouble(height);
-                alignmentRatio = new LantavoRelativeSize(verticalRelative, horizontalRelative);
+                var verticalRelative = Convert.ToDouble(2 * previewArea.Position.Top + previewArea.Size.Height - height) / Convert.ToDouble(height);
+                alignmentRatio = new LantavoRelativeSize(horizontalRelative, verticalRelative);
             }
 
             // The filter string carries the scaling ratio, the stamp presets, the source
