@@ -261,9 +261,9 @@ namespace De.Lantavo.Client.Common
                 // raster pages get no ICC parameter.
                 if (pageDetail is LantavoPdfPageDetail || pageDetail is LantavoPostscriptPageDetail)
                 {
-                    var sourceImput = "sRGB_IEC61966-2-1_noBPC.icc";
+                    var sourceInput = "sRGB_IEC61966-2-1_noBPC.icc";
                     iccSetting += LantavoGraphicsEngineParameterConverter.GetIccParameterForPostscript(filterContainer.PrintQualitySetting.ColorManagementColorSpace, filterContainer.PrintQualitySetting.IccSetting,
-                        isDestinationRichPaper, isPaperAvailableInRichPaperSettings, sourceImput, LantavoColorManagementColorSpace.Standard, _colorProfileProvider);
+                        isDestinationRichPaper, isPaperAvailableInRichPaperSettings, sourceInput, LantavoColorManagementColorSpace.Standard, _colorProfileProvider);
                 }
                 else if (rasterPageDetail == null || (rasterPageDetail.ColorMode == LantavoColorMode.Color && rasterPageDetail.BitsPerSample >= 8))
                 {
