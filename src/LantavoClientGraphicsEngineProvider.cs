@@ -230,10 +230,9 @@ namespace De.Lantavo.Client.Common
             // without it.
             if (filterContainer.ScanQualitySetting != null && filterContainer.JobFile != null && filterContainer.ScanQualitySetting.NeedAdaptiveCalculation(filterContainer.ColorMode))
             {
-                var pageIndexCaptured = pageIndex;
-                // A copy of pageIndex is captured for the lambda, and the first area of the
-                // matching job page is used. If no job page matches, jobArea is null.
-                var jobPage = filterContainer.JobFile.JobPages.FirstOrDefault(x => x.PageIndex == pageIndexCaptured);
+                // The first area of the matching job page is used. If no job page matches,
+                // jobArea is null.
+                var jobPage = filterContainer.JobFile.JobPages.FirstOrDefault(x => x.PageIndex == pageIndex);
                 var jobArea = jobPage?.JobAreas.FirstOrDefault();
 
                 // The scan branch applies the result to the job file's ScanSetting. The print
@@ -244,8 +243,7 @@ namespace De.Lantavo.Client.Common
             {
                 if (filterContainer.JobFile != null && filterContainer.PrintQualitySetting.NeedAdaptiveCalculation(filterContainer.ColorMode))
                 {
-                    var pageIndexCaptured = pageIndex;
-                    var jobPage = filterContainer.JobFile.JobPages.FirstOrDefault(x => x.PageIndex == pageIndexCaptured);
+                    var jobPage = filterContainer.JobFile.JobPages.FirstOrDefault(x => x.PageIndex == pageIndex);
                     var jobArea = jobPage?.JobAreas.FirstOrDefault();
 
                     _filterChainManager.EnqueueAdaptiveBlackWhitePointCalculation(jobArea, (histogram, area) => LantavoDispatcherHelper.RunNormalPriorityAsync(() => LantavoFilterChainManager.ApplyAdaptiveBlackWhitePoint(histogram, area.PrintQualitySetting, filterContainer.ColorMode)));
